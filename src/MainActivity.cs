@@ -82,13 +82,8 @@ namespace MidaBex.Android
             btnNoConnectionTryAgain = FindViewById<Button>(Resource.Id.no_connection_tryagain_btn);
             btnNoConnectionTryAgain.Click += (sender, e) =>
             {
-                // The handler does nothing while still offline, so the "Sorry, try again." message
-                // in CheckNetworkConnection is reached only if connectivity drops between the two
-                // checks.
-                if (TPIConnectivity.IsNetworkConencted())
-                {
-                    CheckNetworkConnection(true);
-                }
+                // Still offline, CheckNetworkConnection shows the "Sorry, try again." message.
+                CheckNetworkConnection(true);
             };
 
             if (Intent.Extras != null)
@@ -112,17 +107,15 @@ namespace MidaBex.Android
                 Console.Out.WriteLine(e);
             }
 
+            // OnResume, which runs right after OnCreate, registers it.
             receiver = new TPIServiceReceiver();
-            RegisterReceiver(receiver, new IntentFilter("com.service.tpi.GarraBex"));
 
             FATracking.FATrackEvent("app_open");
         }
 
         protected override void OnResume()
         {
-            // OnResume also runs right after OnCreate, which has already registered this receiver,
-            // so it is registered twice on launch; OnPause unregisters it inside a try because the
-            // pair is not always balanced.
+            // OnPause unregisters it inside a try because the pair is not always balanced.
             RegisterReceiver(receiver, new IntentFilter("com.service.tpi.GarraBex"));
             System.Console.Out.WriteLine("App Resuming...");
 
