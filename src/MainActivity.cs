@@ -82,7 +82,6 @@ namespace MidaBex.Android
             btnNoConnectionTryAgain = FindViewById<Button>(Resource.Id.no_connection_tryagain_btn);
             btnNoConnectionTryAgain.Click += (sender, e) =>
             {
-                // Still offline, CheckNetworkConnection shows the "Sorry, try again." message.
                 CheckNetworkConnection(true);
             };
 
@@ -107,7 +106,6 @@ namespace MidaBex.Android
                 Console.Out.WriteLine(e);
             }
 
-            // OnResume, which runs right after OnCreate, registers it.
             receiver = new TPIServiceReceiver();
 
             FATracking.FATrackEvent("app_open");

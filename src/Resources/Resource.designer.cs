@@ -2,10 +2,9 @@ namespace MidaBex.Android
 {
     public partial class Resource
     {
-        public partial class Drawable
-        {
-            public const int tpix = 0x7f020000;
-        }
+        public partial class Drawable { public const int tpix = 0x7f020000; }
+        public partial class Layout { public const int Main = 0x7f030000; }
+        public partial class Style { public const int Theme_No_Connection = 0x7f040000; }
 
         public partial class Id
         {
@@ -13,16 +12,6 @@ namespace MidaBex.Android
             public const int no_connection_tryagain_btn = 0x7f050001;
             public const int web_container_layout = 0x7f050002;
             public const int Web_View = 0x7f050003;
-        }
-
-        public partial class Layout
-        {
-            public const int Main = 0x7f030000;
-        }
-
-        public partial class Style
-        {
-            public const int Theme_No_Connection = 0x7f040000;
         }
     }
 }

@@ -46,8 +46,7 @@ public static class TPIWebView
     public static void FireEvent(string eventName, string data)
     {
         var webView = MainActivitySettings.web_view;
-        var script = $"document.dispatchEvent(new CustomEvent({eventName.ToJson()}, {{ detail: {data.ToJson()} }}))";
-        webView.Post(() => webView.EvaluateJavascript(script, null));
+        webView.Post(() => webView.EvaluateJavascript($"document.dispatchEvent(new CustomEvent({eventName.ToJson()}, {{ detail: {data.ToJson()} }}))", null));
     }
 }
 
@@ -69,18 +68,18 @@ public static class Telephony
 
 public static class FCMInstanceIDService
 {
-    // Registers the device with the app server and keeps the record it answers.
+    // Registers the device with the app server and keeps the record that it answers.
     public static void SendRegistrationToAppServer(string deviceId)
     {
-        var registration = new { deviceId, token = FirebaseInstanceId.Instance.Token, privacyPolicyAgreed = Preferences.PrivacyPolicyAgreed };
         try
         {
+            var registration = new { deviceId, token = FirebaseInstanceId.Instance.Token, privacyPolicyAgreed = Preferences.PrivacyPolicyAgreed };
             Preferences.appCommunicationTokens.device = REACH_CONFIG.PostAsync("/api/device/register", registration).Result.FromJson<DeviceRecord>();
             Preferences.Save();
         }
         catch (Exception e)
         {
-            Log.Debug("FCMInstanceIDService", "Registration failed: " + e.Message);
+            Log.Debug("FCMInstanceIDService", e.Message);
         }
     }
 }

@@ -26,33 +26,31 @@ public static class REACH_CONFIG
     }
 }
 
+// The app server's record of this device.
 public class DeviceRecord
 {
-    public string deviceId { get; set; }
-    public string token { get; set; }
-    public bool privacyPolicyAgreed { get; set; }
     public bool pushEnabled { get; set; }
 }
 
 public class AppCommunicationTokens
 {
-    public DeviceRecord device { get; set; } = new DeviceRecord();
+    public DeviceRecord device { get; set; } = new();
 }
 
 // Kept in the device's store as JSON.
 public class Preferences
 {
-    static Preferences current = new Preferences();
+    static Preferences current = new();
     public bool privacyPolicyAgreed { get; set; }
-    public AppCommunicationTokens tokens { get; set; } = new AppCommunicationTokens();
+    public AppCommunicationTokens tokens { get; set; } = new();
     public static bool PrivacyPolicyAgreed => current.privacyPolicyAgreed;
     public static AppCommunicationTokens appCommunicationTokens => current.tokens;
     public static void Save() => Xamarin.Essentials.Preferences.Set(nameof(Preferences), current.ToJson());
 
     public static void LoadPreferences()
     {
-        current = Xamarin.Essentials.Preferences.Get(nameof(Preferences), "").FromJson<Preferences>() ?? new Preferences();
-        current.tokens.device ??= new DeviceRecord();
+        current = Xamarin.Essentials.Preferences.Get(nameof(Preferences), "").FromJson<Preferences>() ?? new();
+        current.tokens.device ??= new();
     }
 
     public static void AgreeToLatestPrivacyPolicy()

@@ -1,66 +1,51 @@
-// Stands in for the customer's app server, which can't be had here: keeps registrations and viewed pushes in memory.
+// Stand-in for the customer's app server, which can't be had here: keeps registrations and viewed pushes in memory.
 using System;
 using System.Collections.Concurrent;
 using System.IO;
 using System.Net;
 using System.Text.Json.Nodes;
 using System.Threading;
-using System.Threading.Tasks;
 
 namespace AppServer;
 
 public class Server
 {
-    public readonly ConcurrentDictionary<string, JsonNode> Devices = new ConcurrentDictionary<string, JsonNode>();
-    public readonly ConcurrentQueue<string> ViewedPushes = new ConcurrentQueue<string>();
-    readonly HttpListener listener = new HttpListener();
+    readonly ConcurrentDictionary<string, JsonNode> devices = new();
+    readonly ConcurrentQueue<string> viewedPushes = new();
 
     public static void Main(string[] args)
     {
         new Server(args.Length > 0 ? args[0] : "http://localhost:5000/");
-        Thread.Sleep(Timeout.Infinite);
+        Thread.Sleep(-1);
     }
 
     public Server(string prefix)
     {
+        var listener = new HttpListener();
         listener.Prefixes.Add(prefix);
         listener.Start();
-        Task.Run(async () =>
-        {
-            while (true) Handle(await listener.GetContextAsync());
-        });
+        new Thread(() => { while (true) Handle(listener.GetContext()); }) { IsBackground = true }.Start();
     }
-
-    public void Stop() => listener.Close();
 
     void Handle(HttpListenerContext context)
     {
-        var request = context.Request;
         using var writer = new StreamWriter(context.Response.OutputStream);
-        try
+        var body = context.Request.HasEntityBody ? JsonNode.Parse(context.Request.InputStream) : null;
+        switch (context.Request.HttpMethod + " " + context.Request.Url.AbsolutePath)
         {
-            var body = request.HttpMethod == "POST" ? JsonNode.Parse(request.InputStream) : null;
-            switch (request.HttpMethod + " " + request.Url.AbsolutePath)
-            {
-                case "POST /api/device/register":
-                    body["pushEnabled"] = !string.IsNullOrEmpty((string)body["token"]);
-                    Devices[(string)body["deviceId"]] = body;
-                    writer.Write(body.ToJsonString());
-                    Console.WriteLine("Stored device " + body.ToJsonString());
-                    break;
-                case "POST /api/push/viewed":
-                    ViewedPushes.Enqueue((string)body["pushId"]);
-                    Console.WriteLine($"Push {body["pushId"]} viewed");
-                    break;
-                default:
-                    context.Response.StatusCode = 404;
-                    break;
-            }
-        }
-        catch (Exception e)
-        {
-            context.Response.StatusCode = 400;
-            Console.WriteLine("Bad request: " + e.Message);
+            case "POST /api/device/register":
+                body["pushEnabled"] = !string.IsNullOrEmpty((string)body["token"]);
+                devices[(string)body["deviceId"]] = body;
+                writer.Write(body.ToJsonString());
+                Console.WriteLine("Stored device " + body.ToJsonString());
+                break;
+            case "POST /api/push/viewed":
+                viewedPushes.Enqueue((string)body["pushId"]);
+                Console.WriteLine($"Push {body["pushId"]} viewed");
+                break;
+            default:
+                context.Response.StatusCode = 404;
+                break;
         }
     }
 }
