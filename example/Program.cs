@@ -1,4 +1,4 @@
-// The start, playing Android's part only: launches MainActivity with extras from the arguments, then runs one action a line.
+// The start, playing Android's part only: launches MainActivity, then runs one action a line.
 using System;
 using Android.Content;
 using Android.Gms.Common;

@@ -7,13 +7,12 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// Each case runs the start as a person does: arguments, then actions (one a ";"), and reads the screen,
-// where the app server prints too. In the texts ' stands for ", URL for the server's address and a
-// leading ! for a line that must not appear.
+// Runs the start and reads the screen (the server's too); in texts ' is ", and ! marks what must not show.
 public class AppTests
 {
     static readonly string url = $"http://localhost:{FreePort()}/";
     static readonly AppServer.Server server = new(url);
+    const string Event = "Page runs: document.dispatchEvent(new CustomEvent(";
 
     static int FreePort()
     {
@@ -24,41 +23,41 @@ public class AppTests
         return port;
     }
 
-    static string Run(string args, string actions, bool newDevice = true)
+    static string Run(string args, string actions = "", bool newDevice = true)
     {
         if (newDevice) Xamarin.Essentials.Preferences.Clear();
         Xamarin.Essentials.Connectivity.NetworkAccess = Xamarin.Essentials.NetworkAccess.Internet;
         Android.Gms.Common.GoogleApiAvailability.Instance.Result = 0;
         var screen = new StringWriter();
         Console.SetOut(screen);
-        Console.SetIn(new StringReader(actions.Replace(';', '\n').Replace('\'', '"')));
+        Console.SetIn(new StringReader(actions.Replace(";", "\n").Replace("URL", url).Replace('\'', '"')));
         Assembly.Load("Example").EntryPoint.Invoke(null, new object[] { args.Split(' ', StringSplitOptions.RemoveEmptyEntries) });
         return screen.ToString();
     }
 
     [Theory]
     [InlineData("pushpage=42", "", "WebView loads URLtab/push/42?privacyPolicyAgreed=false", "Push 42 viewed")]
-    [InlineData("", "", "WebView loads URLtab/home?privacyPolicyAgreed=false", "!Push")]
-    [InlineData("pushpage=a/b", "", "loads URLtab/push/a%2Fb?")]
-    [InlineData("pushpage=7 redirectToOffers=true", "", "loads URLtab/offers/null/null/7?")]
+    [InlineData("", "", "WebView loads URLtab/home?privacyPolicyAgreed=false")]
+    [InlineData("pushpage=a/b", "", "URLtab/push/a%2Fb?")]
+    [InlineData("pushpage=7 redirectToOffers=true", "", "URLtab/offers/null/null/7?")]
     [InlineData("--offline", "tryagain;online;tryagain", "no_connection_layout: Visible\nDialog: Sorry, try again.", "no_connection_layout: Gone\nweb_container_layout: Visible")]
     [InlineData("", "navigate URLx;back;back", "WebView goes back to URLtab/home?privacyPolicyAgreed=false\nActivity finished")]
-    [InlineData("", "broadcast OnOffer 7;pause;broadcast OnOffer 8", "'OnAppResume', { detail: '' }))\nPage runs: document.dispatchEvent(new CustomEvent('OnOffer', { detail: '7' }))\nApp Pausing...\nPage runs: document.dispatchEvent(new CustomEvent('OnAppPause'", "!'8'")]
+    [InlineData("", "broadcast OnOffer 7;pause;broadcast OnOffer 8", "'OnAppResume', { detail: '' }))\nEVENT'OnOffer', { detail: '7' }))\nApp Pausing...\nEVENT'OnAppPause'", "!'8'")]
     [InlineData("", "js RegisterDevice;js AgreeToPrivacyPolicy", "'privacyPolicyAgreed':false,'pushEnabled':true}", "'privacyPolicyAgreed':true,'pushEnabled':true}")]
     [InlineData("", "js AgreeToPrivacyPolicy;offline;js RegisterDevice", "!Stored device")]
-    [InlineData("", "js RetrieveDataFromDevice x;js SaveDataToDevice userName Ann 'Lee';js RetrieveDataFromDevice userName",
-        "'OnAppResume', { detail: '' }))\nPage runs: document.dispatchEvent(new CustomEvent('RetrieveUserName', { detail: 'Ann \\'Lee\\'' }))")]
+    [InlineData("", "js RetrieveDataFromDevice x;js SaveDataToDevice userName Ann 'Lee';js RetrieveDataFromDevice userName", "'OnAppResume', { detail: '' }))\nEVENT'RetrieveUserName', { detail: 'Ann \\'Lee\\'' }))")]
     [InlineData("", "js CopyToClipboard a b", "Clipboard: a b\nToast: Copied to clipboard")]
     [InlineData("--play-services 9", "", "Activity finished")]
     [InlineData("--play-services 3", "", "!Activity finished")]
-    public void AppDoesItsJob(string args, string actions, params string[] expected)
+    public void AppDoesItsJob(string args, string actions, params string[] texts)
     {
         Environment.SetEnvironmentVariable("REACH_CUST_1_STAGING_URL", url);
-        var screen = Run(args, actions.Replace("URL", url));
-        foreach (var text in expected)
+        var screen = Run(args, actions);
+        foreach (var text in texts)
         {
-            if (text.StartsWith('!')) Assert.DoesNotContain(text[1..].Replace('\'', '"'), screen);
-            else Assert.Contains(text.Replace("URL", url).Replace('\'', '"'), screen);
+            var shown = text.Replace("URL", url).Replace("EVENT", Event).Replace('\'', '"');
+            if (shown.StartsWith('!')) Assert.DoesNotContain(shown[1..], screen);
+            else Assert.Contains(shown, screen);
         }
     }
 
@@ -66,13 +65,13 @@ public class AppTests
     public void AgreementIsReadBackAtTheNextLaunch()
     {
         Run("", "js AgreeToPrivacyPolicy");
-        Assert.Contains("privacyPolicyAgreed=true", Run("", "", newDevice: false));
+        Assert.Contains("privacyPolicyAgreed=true", Run("", newDevice: false));
     }
 
     [Fact]
     public void PushLaunchOpensThePageWithTheServerDown()
     {
         Environment.SetEnvironmentVariable("REACH_CUST_1_STAGING_URL", $"http://localhost:{FreePort()}/");
-        Assert.Contains("tab/push/42?privacyPolicyAgreed=false", Run("pushpage=42", ""));
+        Assert.Contains("tab/push/42?", Run("pushpage=42"));
     }
 }

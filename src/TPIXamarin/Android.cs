@@ -14,7 +14,6 @@ using TPIXamarin.Shared;
 
 namespace TPIXamarin.Android;
 
-// The activity and its web view, for the rest of the library.
 public static class MainActivitySettings
 {
     public static Type activityType;
@@ -50,7 +49,6 @@ public static class TPIWebView
     }
 }
 
-// Hands the service's message to the page.
 public class TPIServiceReceiver : BroadcastReceiver
 {
     public override void OnReceive(Context context, Intent intent) => TPIWebView.FireEvent(intent.GetStringExtra("event"), intent.GetStringExtra("data"));
@@ -68,7 +66,6 @@ public static class Telephony
 
 public static class FCMInstanceIDService
 {
-    // Registers the device with the app server and keeps the record that it answers.
     public static void SendRegistrationToAppServer(string deviceId)
     {
         try

@@ -2,10 +2,7 @@ using Android.Content;
 
 namespace TPIXamarin.Android.Libraries;
 
-// The base of the object exposed to the page.
-public class JSBridge : Java.Lang.Object
+public class JSBridge(Context context) : Java.Lang.Object
 {
-    protected readonly Context context;
-
-    public JSBridge(Context context) => this.context = context;
+    protected readonly Context context = context;
 }

@@ -12,7 +12,7 @@ public static class REACH_CONFIG
     public enum Customer { CUST_1 }
     public enum RunningEnvironment { Staging }
 
-    public static string ServerUrl { get; private set; }
+    public static string ServerUrl;
 
     // The app server's address is the setting REACH_<CUSTOMER>_<ENVIRONMENT>_URL.
     public static void SetConnectionConfiguration(Customer customer, RunningEnvironment environment) =>
@@ -26,7 +26,6 @@ public static class REACH_CONFIG
     }
 }
 
-// The app server's record of this device.
 public class DeviceRecord
 {
     public bool pushEnabled { get; set; }
@@ -37,7 +36,6 @@ public class AppCommunicationTokens
     public DeviceRecord device { get; set; } = new();
 }
 
-// Kept in the device's store as JSON.
 public class Preferences
 {
     static Preferences current = new();

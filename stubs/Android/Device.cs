@@ -1,6 +1,5 @@
-// Stand-in for the device, not Android: plain state, printing what the screen shows.
+// Stand-in for the device (no Android here): plain state, printing what the screen shows.
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -37,7 +36,7 @@ namespace Android.App
         public virtual bool OnKeyDown(Keycode keyCode, KeyEvent e) { if (keyCode == Keycode.Back) Finish(); return keyCode == Keycode.Back; }
         public void Finish() => Console.WriteLine("Activity finished");
         public void SetTheme(int resId) { }
-        public object GetSystemService(string name) => name == NotificationService ? new NotificationManager() : null;
+        public object GetSystemService(string name) => new NotificationManager();
         public T FindViewById<T>(int id) where T : View => content?.Find(id) as T;
 
         // Inflates Resources/layout/NAME.axml from the output folder, with the app's Resource ids.
@@ -62,7 +61,7 @@ namespace Android.App
         }
     }
 
-    public enum NotificationImportance { Default = 3 }
+    public enum NotificationImportance { Default }
     public class NotificationChannel(string id, string name, NotificationImportance importance) { public string Description { get; set; } }
     public class NotificationManager { public void CreateNotificationChannel(NotificationChannel channel) { } }
 
@@ -86,7 +85,7 @@ namespace Android.Content
         readonly List<(BroadcastReceiver Receiver, string Action)> registrations = new();
         public ApplicationInfo ApplicationInfo { get; } = new();
         public Context ApplicationContext => this;
-        public ContentResolver ContentResolver { get; } = new();
+        public ContentResolver ContentResolver => new();
         public void RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter) => registrations.Add((receiver, filter.Action));
         public void SendBroadcast(Intent intent) => registrations.Where(r => r.Action == intent.Action).ToList().ForEach(r => r.Receiver.OnReceive(this, intent));
 
@@ -132,7 +131,7 @@ namespace Android.OS
 
 namespace Android.Util
 {
-    public static class Log // logcat, on standard error
+    public static class Log
     {
         public static void Debug(string tag, string msg) => Console.Error.WriteLine($"D/{tag}: {msg}");
         public static void Debug(string tag, string format, params object[] args) => Debug(tag, string.Format(format, args));
@@ -153,7 +152,7 @@ namespace Android.Provider
 
 namespace Android.Views
 {
-    public enum ViewStates { Visible = 0, Invisible = 4, Gone = 8 }
+    public enum ViewStates { Visible = 0, Gone = 8 }
     public enum Keycode { Back = 4 }
     [Flags] public enum SoftInput { AdjustPan = 0x20 }
     public class KeyEvent { }
@@ -164,10 +163,9 @@ namespace Android.Views
         internal ViewStates visibility;
         internal readonly List<View> Children = new();
         public int Id { get; set; }
-        public Color Background { get; private set; }
         public ViewStates Visibility { get => visibility; set => Console.WriteLine($"{Name}: {visibility = value}"); }
-        public void SetBackgroundColor(Color color) => Background = color;
-        public bool Post(Action action) { action(); return true; } // no UI thread here: runs at once
+        public void SetBackgroundColor(Color color) { }
+        public bool Post(Action action) { action(); return true; }
         internal View Find(int id) => Id == id ? this : Children.Select(c => c.Find(id)).FirstOrDefault(v => v != null);
     }
 }
@@ -191,7 +189,7 @@ namespace Android.Webkit
         public void AddJavascriptInterface(Java.Lang.Object obj, string name) => exposed[name] = obj;
         public void EvaluateJavascript(string script, object resultCallback) => Console.WriteLine("Page runs: " + script);
 
-        // The page calls window.NAME.METHOD(...), written "METHOD ARG ..." with the last argument taking the rest.
+        // The page calls window.NAME.METHOD(...), written "METHOD ARG...", the last ARG taking the rest.
         public void CallFromPage(string name, string call)
         {
             var words = call.Split(' ', 2);
@@ -273,13 +271,12 @@ namespace Java.Interop { public class ExportAttribute(string name) : Attribute {
 
 namespace Xamarin.Essentials
 {
-    public enum NetworkAccess { None = 1, Internet = 4 }
+    public enum NetworkAccess { None, Internet }
     public static class Connectivity { public static NetworkAccess NetworkAccess { get; set; } = NetworkAccess.Internet; }
 
-    // The device's store, kept for the run.
     public static class Preferences
     {
-        static readonly ConcurrentDictionary<string, string> store = new();
+        static readonly Dictionary<string, string> store = new();
         public static void Set(string key, string value) => store[key] = value;
         public static string Get(string key, string defaultValue) => store.GetValueOrDefault(key, defaultValue);
         public static void Clear() => store.Clear();

@@ -1,4 +1,4 @@
-// Stand-in for the customer's app server, which can't be had here: keeps registrations and viewed pushes in memory.
+// Stand-in for the customer's app server: keeps registrations in memory, prints viewed pushes.
 using System;
 using System.Collections.Concurrent;
 using System.IO;
@@ -11,7 +11,6 @@ namespace AppServer;
 public class Server
 {
     readonly ConcurrentDictionary<string, JsonNode> devices = new();
-    readonly ConcurrentQueue<string> viewedPushes = new();
 
     public static void Main(string[] args)
     {
@@ -40,7 +39,6 @@ public class Server
                 Console.WriteLine("Stored device " + body.ToJsonString());
                 break;
             case "POST /api/push/viewed":
-                viewedPushes.Enqueue((string)body["pushId"]);
                 Console.WriteLine($"Push {body["pushId"]} viewed");
                 break;
             default:
