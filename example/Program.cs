@@ -1,5 +1,4 @@
 // The start, playing Android's part only: launches MainActivity, then runs one action a line.
-using System;
 using Android.Content;
 using Android.Gms.Common;
 using Android.Views;

@@ -113,7 +113,6 @@ namespace MidaBex.Android
 
         protected override void OnResume()
         {
-            // OnPause unregisters it inside a try because the pair is not always balanced.
             RegisterReceiver(receiver, new IntentFilter("com.service.tpi.GarraBex"));
             System.Console.Out.WriteLine("App Resuming...");
 

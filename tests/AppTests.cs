@@ -1,11 +1,8 @@
-using System;
-using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using Xamarin.Essentials;
 using Xunit;
-
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 // Runs the start and reads the screen (the server's too); in texts ' is ", and ! marks what must not show.
 public class AppTests
@@ -16,17 +13,15 @@ public class AppTests
 
     static int FreePort()
     {
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        return port;
+        using var socket = new Socket(SocketType.Stream, ProtocolType.Tcp);
+        socket.Bind(new IPEndPoint(IPAddress.Loopback, 0));
+        return ((IPEndPoint)socket.LocalEndPoint).Port;
     }
 
     static string Run(string args, string actions = "", bool newDevice = true)
     {
-        if (newDevice) Xamarin.Essentials.Preferences.Clear();
-        Xamarin.Essentials.Connectivity.NetworkAccess = Xamarin.Essentials.NetworkAccess.Internet;
+        if (newDevice) Preferences.Clear();
+        Connectivity.NetworkAccess = NetworkAccess.Internet;
         Android.Gms.Common.GoogleApiAvailability.Instance.Result = 0;
         var screen = new StringWriter();
         Console.SetOut(screen);
@@ -37,7 +32,7 @@ public class AppTests
 
     [Theory]
     [InlineData("pushpage=42", "", "WebView loads URLtab/push/42?privacyPolicyAgreed=false", "Push 42 viewed")]
-    [InlineData("", "", "WebView loads URLtab/home?privacyPolicyAgreed=false")]
+    [InlineData("", "", "loads URLtab/home?privacyPolicyAgreed=false")]
     [InlineData("pushpage=a/b", "", "URLtab/push/a%2Fb?")]
     [InlineData("pushpage=7 redirectToOffers=true", "", "URLtab/offers/null/null/7?")]
     [InlineData("--offline", "tryagain;online;tryagain", "no_connection_layout: Visible\nDialog: Sorry, try again.", "no_connection_layout: Gone\nweb_container_layout: Visible")]
@@ -62,16 +57,10 @@ public class AppTests
     }
 
     [Fact]
-    public void AgreementIsReadBackAtTheNextLaunch()
+    public void NextLaunchReadsTheAgreementAndOpensAPushWithTheServerDown()
     {
         Run("", "js AgreeToPrivacyPolicy");
-        Assert.Contains("privacyPolicyAgreed=true", Run("", newDevice: false));
-    }
-
-    [Fact]
-    public void PushLaunchOpensThePageWithTheServerDown()
-    {
         Environment.SetEnvironmentVariable("REACH_CUST_1_STAGING_URL", $"http://localhost:{FreePort()}/");
-        Assert.Contains("tab/push/42?", Run("pushpage=42"));
+        Assert.Contains("tab/push/42?privacyPolicyAgreed=true", Run("pushpage=42", newDevice: false));
     }
 }

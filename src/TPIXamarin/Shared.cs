@@ -1,7 +1,4 @@
-using System;
-using System.Net.Http;
 using System.Text;
-using System.Threading.Tasks;
 using ServiceStack;
 using Xamarin.Essentials;
 
@@ -73,7 +70,7 @@ public static class AzurePush
         }
         catch (Exception e)
         {
-            Console.Error.WriteLine("Push viewed update failed: " + e.Message);
+            Console.Error.WriteLine("Push viewed: " + e.Message);
         }
     }
 }

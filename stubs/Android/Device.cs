@@ -1,17 +1,11 @@
 // Stand-in for the device (no Android here): plain state, printing what the screen shows.
-using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Linq;
 using System.Reflection;
-using System.Threading.Tasks;
 using System.Xml.Linq;
 using Android.Content;
 using Android.Content.PM;
 using Android.Graphics;
 using Android.OS;
 using Android.Views;
-using Java.Interop;
 
 namespace Android.App
 {
@@ -39,7 +33,7 @@ namespace Android.App
         public object GetSystemService(string name) => new NotificationManager();
         public T FindViewById<T>(int id) where T : View => content?.Find(id) as T;
 
-        // Inflates Resources/layout/NAME.axml from the output folder, with the app's Resource ids.
+        // Inflates Resources/layout/NAME.axml from the output folder.
         public void SetContentView(int layoutResId)
         {
             var resource = GetType().Assembly.GetTypes().First(t => t.Name == "Resource");
@@ -62,7 +56,7 @@ namespace Android.App
     }
 
     public enum NotificationImportance { Default }
-    public class NotificationChannel(string id, string name, NotificationImportance importance) { public string Description { get; set; } }
+    public class NotificationChannel(string id, string name, NotificationImportance importance) { public string Description; }
     public class NotificationManager { public void CreateNotificationChannel(NotificationChannel channel) { } }
 
     public class AlertDialog
@@ -113,13 +107,13 @@ namespace Android.Content.PM
 {
     [Flags] public enum ConfigChanges { Orientation = 0x80, ScreenSize = 0x400 }
     [Flags] public enum ApplicationInfoFlags { Debuggable = 2 }
-    public class ApplicationInfo { public ApplicationInfoFlags Flags { get; set; } }
+    public class ApplicationInfo { public ApplicationInfoFlags Flags; }
 }
 
 namespace Android.OS
 {
     public enum BuildVersionCodes { O = 26, P = 28 }
-    public static class Build { public static class VERSION { public static BuildVersionCodes SdkInt { get; set; } = BuildVersionCodes.P; } }
+    public static class Build { public static class VERSION { public static BuildVersionCodes SdkInt = BuildVersionCodes.P; } }
 
     public class Bundle
     {
@@ -173,7 +167,7 @@ namespace Android.Views
 namespace Android.Webkit
 {
     public class JavascriptInterfaceAttribute : Attribute { }
-    public class WebSettings { public bool JavaScriptEnabled { get; set; } }
+    public class WebSettings { public bool JavaScriptEnabled; }
 
     public class WebView(Context context) : View(context)
     {
@@ -189,12 +183,12 @@ namespace Android.Webkit
         public void AddJavascriptInterface(Java.Lang.Object obj, string name) => exposed[name] = obj;
         public void EvaluateJavascript(string script, object resultCallback) => Console.WriteLine("Page runs: " + script);
 
-        // The page calls window.NAME.METHOD(...), written "METHOD ARG...", the last ARG taking the rest.
+        // The page calls window.NAME.METHOD, as "METHOD ARG...", the last ARG taking the rest.
         public void CallFromPage(string name, string call)
         {
             var words = call.Split(' ', 2);
             var method = exposed.GetValueOrDefault(name)?.GetType().GetMethods().FirstOrDefault(m =>
-                m.GetCustomAttribute<JavascriptInterfaceAttribute>() != null && m.GetCustomAttribute<ExportAttribute>()?.Name == words[0]);
+                m.GetCustomAttribute<JavascriptInterfaceAttribute>() != null && m.GetCustomAttribute<Java.Interop.ExportAttribute>()?.Name == words[0]);
             if (method == null || !Settings.JavaScriptEnabled) Console.WriteLine($"Page error: {name}.{words[0]} is not a function");
             else method.Invoke(exposed[name], words.Length > 1 ? words[1].Split(' ', method.GetParameters().Length) : null);
         }
@@ -233,9 +227,9 @@ namespace Android.Gms.Common
     public class GoogleApiAvailability
     {
         public static GoogleApiAvailability Instance { get; } = new();
-        public int Result { get; set; }
+        public int Result;
         public int IsGooglePlayServicesAvailable(Context context) => Result;
-        public bool IsUserResolvableError(int code) => code is 1 or 2 or 3; // missing, update required, disabled
+        public bool IsUserResolvableError(int code) => code is 1 or 2 or 3;
         public string GetErrorString(int code) => "ConnectionResult " + code;
     }
 }
@@ -250,7 +244,7 @@ namespace Firebase.Analytics
     public class FirebaseAnalytics
     {
         public static FirebaseAnalytics GetInstance(Context context) => new();
-        public void LogEvent(string name, Bundle parameters) => Console.Error.WriteLine("Analytics: " + name);
+        public void LogEvent(string name, Bundle parameters) { }
     }
 }
 
@@ -272,7 +266,7 @@ namespace Java.Interop { public class ExportAttribute(string name) : Attribute {
 namespace Xamarin.Essentials
 {
     public enum NetworkAccess { None, Internet }
-    public static class Connectivity { public static NetworkAccess NetworkAccess { get; set; } = NetworkAccess.Internet; }
+    public static class Connectivity { public static NetworkAccess NetworkAccess = NetworkAccess.Internet; }
 
     public static class Preferences
     {

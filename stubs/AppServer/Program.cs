@@ -1,10 +1,7 @@
 // Stand-in for the customer's app server: keeps registrations in memory, prints viewed pushes.
-using System;
 using System.Collections.Concurrent;
-using System.IO;
 using System.Net;
 using System.Text.Json.Nodes;
-using System.Threading;
 
 namespace AppServer;
 
@@ -14,7 +11,7 @@ public class Server
 
     public static void Main(string[] args)
     {
-        new Server(args.Length > 0 ? args[0] : "http://localhost:5000/");
+        new Server(args.FirstOrDefault() ?? "http://localhost:5000/");
         Thread.Sleep(-1);
     }
 
