@@ -11,6 +11,8 @@ public class AppTests
     static readonly AppServer.Server server = new(url);
     const string Event = "Page runs: document.dispatchEvent(new CustomEvent(";
 
+    public AppTests() => Environment.SetEnvironmentVariable("REACH_CUST_1_STAGING_URL", url);
+
     static int FreePort()
     {
         using var socket = new Socket(SocketType.Stream, ProtocolType.Tcp);
@@ -46,7 +48,6 @@ public class AppTests
     [InlineData("--play-services 3", "", "!Activity finished")]
     public void AppDoesItsJob(string args, string actions, params string[] texts)
     {
-        Environment.SetEnvironmentVariable("REACH_CUST_1_STAGING_URL", url);
         var screen = Run(args, actions);
         foreach (var text in texts)
         {
@@ -57,10 +58,11 @@ public class AppTests
     }
 
     [Fact]
-    public void NextLaunchReadsTheAgreementAndOpensAPushWithTheServerDown()
+    public void NextLaunchesKeepTheRecordAndAgreementAndOpenAPushWithTheServerDown()
     {
-        Run("", "js AgreeToPrivacyPolicy");
+        Run("", "js RegisterDevice");
+        Assert.Contains("Stored device", Run("", "js AgreeToPrivacyPolicy", false));
         Environment.SetEnvironmentVariable("REACH_CUST_1_STAGING_URL", $"http://localhost:{FreePort()}/");
-        Assert.Contains("tab/push/42?privacyPolicyAgreed=true", Run("pushpage=42", newDevice: false));
+        Assert.Contains("tab/push/42?privacyPolicyAgreed=true", Run("pushpage=42", "", false));
     }
 }
