@@ -43,12 +43,11 @@ namespace Android.App
 
             View Inflate(XElement element)
             {
+                string Read(string name) => element.Attributes().FirstOrDefault(a => a.Name.LocalName == name)?.Value;
                 var view = (View)Activator.CreateInstance(typeof(View).Assembly.GetTypes().First(t => t.Name == element.Name.LocalName), this);
-                foreach (var a in element.Attributes().Where(a => a.Name.LocalName is "id" or "visibility"))
-                {
-                    if (a.Name.LocalName == "id") view.Id = (int)resource.GetNestedType("Id").GetField(view.Name = a.Value[5..]).GetValue(null);
-                    else view.visibility = Enum.Parse<ViewStates>(a.Value, true);
-                }
+                view.Name = Read("id")?[5..];
+                if (view.Name != null) view.Id = (int)resource.GetNestedType("Id").GetField(view.Name).GetValue(null);
+                view.visibility = Enum.Parse<ViewStates>(Read("visibility") ?? "visible", true);
                 view.Children.AddRange(element.Elements().Select(Inflate));
                 return view;
             }
