@@ -34,14 +34,14 @@ public class AppTests
 
     [Theory]
     [InlineData("pushpage=42", "", "WebView loads URLtab/push/42?privacyPolicyAgreed=false", "Push 42 viewed")]
-    [InlineData("", "", "loads URLtab/home?privacyPolicyAgreed=false")]
+    [InlineData("", "", "loads URLtab/home?privacyPolicyAgreed=false", "Channel: my_notification_channel", "Analytics: app_open")]
     [InlineData("pushpage=a/b", "", "URLtab/push/a%2Fb?")]
     [InlineData("pushpage=7 redirectToOffers=true", "", "URLtab/offers/null/null/7?")]
     [InlineData("--offline", "tryagain;online;tryagain", "no_connection_layout: Visible\nDialog: Sorry, try again.", "no_connection_layout: Gone\nweb_container_layout: Visible")]
     [InlineData("", "navigate URLx;back;back", "WebView goes back to URLtab/home?privacyPolicyAgreed=false\nActivity finished")]
     [InlineData("", "broadcast OnOffer 7;pause;broadcast OnOffer 8", "'OnAppResume', { detail: '' }))\nEVENT'OnOffer', { detail: '7' }))\nApp Pausing...\nEVENT'OnAppPause'", "!'8'")]
     [InlineData("", "js RegisterDevice;js AgreeToPrivacyPolicy", "'privacyPolicyAgreed':false,'pushEnabled':true}", "'privacyPolicyAgreed':true,'pushEnabled':true}")]
-    [InlineData("", "js AgreeToPrivacyPolicy;offline;js RegisterDevice", "!Stored device")]
+    [InlineData("", "js AgreeToPrivacyPolicy;offline;js RegisterDevice", "!Registered device")]
     [InlineData("", "js RetrieveDataFromDevice x;js SaveDataToDevice userName Ann 'Lee';js RetrieveDataFromDevice userName", "'OnAppResume', { detail: '' }))\nEVENT'RetrieveUserName', { detail: 'Ann \\'Lee\\'' }))")]
     [InlineData("", "js CopyToClipboard a b", "Clipboard: a b\nToast: Copied to clipboard")]
     [InlineData("--play-services 9", "", "Activity finished")]
@@ -61,7 +61,7 @@ public class AppTests
     public void NextLaunchesKeepTheRecordAndAgreementAndOpenAPushWithTheServerDown()
     {
         Run("", "js RegisterDevice");
-        Assert.Contains("Stored device", Run("", "js AgreeToPrivacyPolicy", false));
+        Assert.Contains("Registered device", Run("", "js AgreeToPrivacyPolicy", false));
         Environment.SetEnvironmentVariable("REACH_CUST_1_STAGING_URL", $"http://localhost:{FreePort()}/");
         Assert.Contains("tab/push/42?privacyPolicyAgreed=true", Run("pushpage=42", "", false));
     }

@@ -55,8 +55,8 @@ namespace Android.App
     }
 
     public enum NotificationImportance { Default }
-    public class NotificationChannel(string id, string name, NotificationImportance importance) { public string Description; }
-    public class NotificationManager { public void CreateNotificationChannel(NotificationChannel channel) { } }
+    public class NotificationChannel(string id, string name, NotificationImportance importance) { public string Description; public string Id => id; }
+    public class NotificationManager { public void CreateNotificationChannel(NotificationChannel channel) => Console.WriteLine("Channel: " + channel.Id); }
 
     public class AlertDialog
     {
@@ -243,7 +243,7 @@ namespace Firebase.Analytics
     public class FirebaseAnalytics
     {
         public static FirebaseAnalytics GetInstance(Context context) => new();
-        public void LogEvent(string name, Bundle parameters) { }
+        public void LogEvent(string name, Bundle parameters) => Console.WriteLine("Analytics: " + name);
     }
 }
 

@@ -1,5 +1,4 @@
-// Stand-in for the customer's app server: keeps registrations in memory, prints viewed pushes.
-using System.Collections.Concurrent;
+// Stand-in for the customer's app server: answers and prints registrations and viewed pushes.
 using System.Net;
 using System.Text.Json.Nodes;
 
@@ -7,8 +6,6 @@ namespace AppServer;
 
 public class Server
 {
-    readonly ConcurrentDictionary<string, JsonNode> devices = new();
-
     public static void Main(string[] args)
     {
         new Server(args.FirstOrDefault() ?? "http://localhost:5000/");
@@ -31,9 +28,8 @@ public class Server
         {
             case "POST /api/device/register":
                 body["pushEnabled"] = !string.IsNullOrEmpty((string)body["token"]);
-                devices[(string)body["deviceId"]] = body;
                 writer.Write(body.ToJsonString());
-                Console.WriteLine("Stored device " + body.ToJsonString());
+                Console.WriteLine("Registered device " + body.ToJsonString());
                 break;
             case "POST /api/push/viewed":
                 Console.WriteLine($"Push {body["pushId"]} viewed");
