@@ -28,8 +28,9 @@ public class Server
         {
             case "POST /api/device/register":
                 body["pushEnabled"] = !string.IsNullOrEmpty((string)body["token"]);
-                writer.Write(body.ToJsonString());
-                Console.WriteLine("Registered device " + body.ToJsonString());
+                var json = body.ToJsonString();
+                writer.Write(json);
+                Console.WriteLine("Registered device " + json);
                 break;
             case "POST /api/push/viewed":
                 Console.WriteLine($"Push {body["pushId"]} viewed");
