@@ -90,7 +90,7 @@ namespace MidaBex.Android
                 foreach (var key in Intent.Extras.KeySet())
                 {
                     var value = Intent.Extras.GetString(key);
-                    Log.Debug("Key: {0} Value: {1}", key, value);
+                    Log.Debug("MainActivity", "Key: {0} Value: {1}", key, value);
                 }
             }
 
@@ -164,23 +164,21 @@ namespace MidaBex.Android
                 // a trailing empty segment.
                 frwdPgUrl = "/tab/offers/null/null/" + EscapePathSegment(cmsPushId);
 
-                // Run this asynchronously and FORCE the wait, or this will "time-out" request.
+                // Run this in the background, off the UI thread.
                 Task.Run(async () =>
                 {
-                    // The Wait blocks the UI thread until the viewed update finishes, so OnCreate
-                    // and the Try Again handler stall for as long as that request takes.
                     await AzurePush.UpdatePushViewedAsync(cmsPushId);
-                }).Wait();
+                });
             }
             else if (!string.IsNullOrEmpty(cmsPushId))
             {
                 frwdPgUrl = "/tab/push/" + EscapePathSegment(cmsPushId);
 
-                // Run this asynchronously and FORCE the wait, or this will "time-out" request.
+                // Run this in the background, off the UI thread.
                 Task.Run(async () =>
                 {
                     await AzurePush.UpdatePushViewedAsync(cmsPushId);
-                }).Wait();
+                });
             }
 
             // The web view is built before the connectivity check, so its content is already

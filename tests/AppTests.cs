@@ -4,7 +4,7 @@ using System.Reflection;
 using Xamarin.Essentials;
 using Xunit;
 
-// Runs the start and reads the screen (the server's too); in texts ' is ", and ! marks what must not show.
+// Runs the start and reads the screen (the server's too, printed as requests arrive); in texts ' is ", and ! marks what must not show.
 public class AppTests
 {
     static readonly string url = $"http://localhost:{FreePort()}/";
@@ -20,7 +20,7 @@ public class AppTests
         return ((IPEndPoint)socket.LocalEndPoint).Port;
     }
 
-    static string Run(string args, string actions = "", bool newDevice = true)
+    static StringWriter Run(string args, string actions = "", bool newDevice = true)
     {
         if (newDevice) Preferences.Clear();
         Connectivity.NetworkAccess = NetworkAccess.Internet;
@@ -29,14 +29,14 @@ public class AppTests
         Console.SetOut(screen);
         Console.SetIn(new StringReader(actions.Replace(";", "\n").Replace("URL", url).Replace('\'', '"')));
         Assembly.Load("Example").EntryPoint.Invoke(null, new object[] { args.Split(' ', StringSplitOptions.RemoveEmptyEntries) });
-        return screen.ToString();
+        return screen;
     }
 
     [Theory]
     [InlineData("pushpage=42", "", "WebView loads URLtab/push/42?privacyPolicyAgreed=false", "Push 42 viewed")]
     [InlineData("", "", "loads URLtab/home?privacyPolicyAgreed=false", "Channel: my_notification_channel", "Analytics: app_open")]
-    [InlineData("pushpage=a/b", "", "URLtab/push/a%2Fb?")]
-    [InlineData("pushpage=7 redirectToOffers=true", "", "URLtab/offers/null/null/7?")]
+    [InlineData("pushpage=a/b", "", "URLtab/push/a%2Fb?", "Push a/b viewed")]
+    [InlineData("pushpage=7 redirectToOffers=true", "", "URLtab/offers/null/null/7?", "Push 7 viewed")]
     [InlineData("--offline", "tryagain;online;tryagain", "no_connection_layout: Visible\nDialog: Sorry, try again.", "no_connection_layout: Gone\nweb_container_layout: Visible")]
     [InlineData("", "navigate URLx;back;back", "WebView goes back to URLtab/home?privacyPolicyAgreed=false\nActivity finished")]
     [InlineData("", "broadcast OnOffer 7;pause;broadcast OnOffer 8", "'OnAppResume', { detail: '' }))\nEVENT'OnOffer', { detail: '7' }))\nApp Pausing...\nEVENT'OnAppPause'", "!'8'")]
@@ -52,17 +52,22 @@ public class AppTests
         foreach (var text in texts)
         {
             var shown = text.Replace("URL", url).Replace("EVENT", Event).Replace('\'', '"');
-            if (shown.StartsWith('!')) Assert.DoesNotContain(shown[1..], screen);
-            else Assert.Contains(shown, screen);
+            if (shown.StartsWith('!')) Assert.DoesNotContain(shown[1..], screen.ToString());
+            else Assert.True(SpinWait.SpinUntil(() => screen.ToString().Contains(shown), 5000), shown);
         }
     }
 
     [Fact]
-    public void NextLaunchesKeepTheRecordAndAgreementAndOpenAPushWithTheServerDown()
+    public void NextLaunchesKeepTheRecordAndAgreementAndOpenAPushWithTheServerSilent()
     {
         Run("", "js RegisterDevice");
-        Assert.Contains("Registered device", Run("", "js AgreeToPrivacyPolicy", false));
-        Environment.SetEnvironmentVariable("REACH_CUST_1_STAGING_URL", $"http://localhost:{FreePort()}/");
-        Assert.Contains("tab/push/42?privacyPolicyAgreed=true", Run("pushpage=42", "", false));
+        Assert.Contains("Registered device", Run("", "js AgreeToPrivacyPolicy", false).ToString());
+        var port = FreePort();
+        var silent = new TcpListener(IPAddress.Loopback, port);
+        silent.Start();
+        Environment.SetEnvironmentVariable("REACH_CUST_1_STAGING_URL", $"http://localhost:{port}/");
+        var launch = Task.Run(() => Run("pushpage=42", "", false).ToString());
+        Assert.True(launch.Wait(5000));
+        Assert.Contains("tab/push/42?privacyPolicyAgreed=true", launch.Result);
     }
 }

@@ -31,15 +31,14 @@ namespace Android.App
         public void Finish() => Console.WriteLine("Activity finished");
         public void SetTheme(int resId) { }
         public object GetSystemService(string name) => new NotificationManager();
-        public T FindViewById<T>(int id) where T : View => content?.Find(id) as T;
+        public T FindViewById<T>(int id) where T : View => content.Find(id) as T;
 
-        // Inflates Resources/layout/NAME.axml from the output folder.
         public void SetContentView(int layoutResId)
         {
             var resource = GetType().Assembly.GetTypes().First(t => t.Name == "Resource");
             var name = resource.GetNestedType("Layout").GetFields().First(f => (int)f.GetValue(null) == layoutResId).Name;
             var path = Path.Combine(AppContext.BaseDirectory, "Resources", "layout", name + ".axml");
-            content = File.Exists(path) ? Inflate(XElement.Load(path)) : null;
+            content = Inflate(XElement.Load(path));
 
             View Inflate(XElement element)
             {

@@ -8,7 +8,7 @@ public class Server
 {
     public static void Main(string[] args)
     {
-        new Server(args.FirstOrDefault() ?? "http://localhost:5000/");
+        new Server(args[0]);
         Thread.Sleep(-1);
     }
 
