@@ -21,7 +21,6 @@ string line;
 while ((line = Console.ReadLine()) != null)
 {
     var words = line.Split(' ', 3);
-    var broadcast = new Intent("com.service.tpi.GarraBex");
     switch (words[0])
     {
         case "back": activity.OnKeyDown(Keycode.Back, new KeyEvent()); break;
@@ -33,6 +32,7 @@ while ((line = Console.ReadLine()) != null)
         case "navigate": MainActivity.web_view.LoadUrl(words[1]); break;
         case "js": MainActivity.web_view.CallFromPage("JSBridge", line[3..]); break;
         case "broadcast":
+            var broadcast = new Intent("com.service.tpi.GarraBex");
             broadcast.PutExtra("event", words[1]);
             broadcast.PutExtra("data", words.Length > 2 ? words[2] : "");
             activity.SendBroadcast(broadcast);
